@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TelreTo;
-using TelreTo.Properties;
 
 
 namespace TelreTo

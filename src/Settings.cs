@@ -14,6 +14,7 @@ namespace TelreTo
         public static string gUsername = "";
         public static string gPassword = "";
         public static string gServerUrl = "";
+        public static string NavigationPageUri = "";
 
         public static CompanyRecord gCompanyRecord;
         public static DateTime gLastSecurityRefresh;

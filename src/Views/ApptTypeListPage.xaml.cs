@@ -10,7 +10,6 @@ using Xamarin.Essentials;
 using Telerik.XamarinForms.Common;
 using Telerik.XamarinForms.Input;
 
-using TelreTo.Services;
 using TelreTo.ViewModels;
 using TelreTo.Models;
 

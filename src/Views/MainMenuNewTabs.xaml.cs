@@ -1,10 +1,8 @@
-using TelreTo.Managers;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Telerik.XamarinForms.Chart;
 using TelreTo.Models;
 using System.Threading.Tasks;
 

@@ -1,4 +1,3 @@
-using TelreTo.Droid;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using TelreTo.Classes;
 using System;
 using System.Collections.Generic;
 using Xamarin.Essentials;

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
-using TelreTo.Utilities;
 
 
 
-using Telerik.XamarinForms.Input.Calendar;
 
 namespace TelreTo.Views
 {
