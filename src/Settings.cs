@@ -15,6 +15,9 @@ namespace TelreTo
         public static string gPassword = "";
         public static string gServerUrl = "";
         public static string NavigationPageUri = "";
+        // Where getproperserver is asked; the tenant server found there is reached with the same
+        // scheme.
+        public static string gDirectoryUrl = "https://www.server-directory.example/Services/MobileData.aspx";
 
         public static CompanyRecord gCompanyRecord;
         public static DateTime gLastSecurityRefresh;
@@ -323,11 +326,11 @@ namespace TelreTo
 
                 if(sXml.Contains("getproperserver"))
                 {
-                    url = "https://www.server-directory.example/Services/MobileData.aspx";
+                    url = gDirectoryUrl;
                 }
                 else
                 {
-                    url = "https://" + gServerUrl + "/Services/MobileData.aspx";
+                    url = new Uri(gDirectoryUrl).Scheme + "://" + gServerUrl + "/Services/MobileData.aspx";
                 }
 
                 HttpWebRequest objRequest = (HttpWebRequest)WebRequest.Create(url);

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using StubPlatform;
+using TelreTo.Host;
+using Xamarin.Forms;
+
+namespace TelreTo.Tests
+{
+    /// <summary>
+    /// Starts the app as host/ does, on a data folder of the tests' own, and works its controls as a
+    /// finger would, on the main thread.
+    /// </summary>
+    static class TestPhone
+    {
+        static readonly string dataFolder = Path.Combine(Path.GetTempPath(), "telreto-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestPhone()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
+        }
+
+        public static Phone Phone => Start.Phone;
+
+        /// <summary>
+        /// A start as after a fresh install: no stored login.
+        /// </summary>
+        public static App StartFresh()
+        {
+            string db = Path.Combine(dataFolder, "TelreTo", "TelreTo.db3");
+            if (File.Exists(db))
+                File.Delete(db);
+            return Start.Run();
+        }
+
+        public static T Page<T>() where T : Page
+        {
+            if (!Phone.WaitFor(() => Phone.CurrentPage is T))
+                throw new Exception("Expected " + typeof(T).Name + ", showing " + Phone.CurrentPage?.GetType().Name + "; alerts: " + string.Join(" / ", Phone.Alerts));
+            return (T)Phone.CurrentPage;
+        }
+
+        public static T Get<T>(Func<T> read) => Phone.MainThread.Invoke(read);
+
+        public static void Do(Action action) => Phone.MainThread.Invoke(action);
+
+        public static T Named<T>(Element page, string name) => Get(() => page.FindByName<T>(name));
+
+        public static void Tap(View view) => Do(() =>
+        {
+            foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
+                tap.SendTapped(view);
+        });
+
+        public static void Click(Button button) => Do(() => ((IButtonController)button).SendClicked());
+
+        public static void Toolbar(Page page, string text) => Do(() =>
+            ((IMenuItemController)page.ToolbarItems.First(item => item.Text == text)).Activate());
+
+        public static void WaitForAlert(string text)
+        {
+            if (!Phone.WaitForAlert(text))
+                throw new Exception("No alert \"" + text + "\"; alerts: " + string.Join(" / ", Phone.Alerts));
+        }
+    }
+}
