@@ -436,6 +436,7 @@ namespace TelreTo
         {
             EmployeeLogin loginInfo = new Database().GetLoginInfo();
 
+            loginInfo.SiteId = sSiteId;
             // Stored in the same normalized form as gUsername and gPassword, lower-cased and
             // trimmed.
             loginInfo.Username = sUsername.Trim().ToLower();

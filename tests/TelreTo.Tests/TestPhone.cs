@@ -33,6 +33,43 @@ namespace TelreTo.Tests
             return Start.Run();
         }
 
+        /// <summary>
+        /// A server replacement of the test's own, which the next start's directory URL points at.
+        /// </summary>
+        public static MobileDataServer.MobileDataServer NewServer(bool paid = true)
+        {
+            var server = new MobileDataServer.MobileDataServer();
+            if (paid)
+                server.MarkTenantPaid();
+            server.Start();
+            Environment.SetEnvironmentVariable("TELRETO_DIRECTORY_URL", server.Url);
+            return server;
+        }
+
+        /// <summary>
+        /// Types the login into LoginPage and taps Login.
+        /// </summary>
+        public static void EnterLogin(string email, string password)
+        {
+            LoginPage login = Page<LoginPage>();
+            Do(() =>
+            {
+                login.FindByName<Entry>("edtUsername").Text = email;
+                login.FindByName<Entry>("edtPassword").Text = password;
+            });
+            Click(Named<Button>(login, "buttonLogin"));
+        }
+
+        /// <summary>
+        /// A fresh start and a login that reaches the menu.
+        /// </summary>
+        public static Views.MainMenuNewTabs LoginAs(string email, string password)
+        {
+            StartFresh();
+            EnterLogin(email, password);
+            return Page<Views.MainMenuNewTabs>();
+        }
+
         public static T Page<T>() where T : Page
         {
             if (!Phone.WaitFor(() => Phone.CurrentPage is T))
