@@ -60,7 +60,7 @@ namespace MobileDataServer
                 foreach (var phase in Phases(a))
                 {
                     records.Add(Record(("apptstarttime", Stamp(phase.start)), ("apptendtime", Stamp(phase.end)), ("phase", phase.phase), ("aptblock", ""),
-                        ("mycaption", client.FirstLast + " - " + service?.Description), ("apptdate", DateOf(a.Day).ToString("yyyy-MM-dd")),
+                        ("mycaption", service?.Description), ("apptdate", DateOf(a.Day).ToString("yyyy-MM-dd")),
                         ("apptdetailid", a.Id), ("inittime", a.Init), ("delaytime", a.Delay), ("comptime", a.Comp), ("memberid", client.Id),
                         ("employeeid", a.Employee), ("companyid", a.Location), ("firstlast", client.FirstLast), ("customerid", client.Id),
                         ("invmasterid", a.Service), ("empname", employee?.FirstLast), ("homephone", client.HomePhone), ("mobilephone", client.CellPhone),

@@ -150,3 +150,57 @@ namespace Telerik.XamarinForms.Input
         public abstract CalendarSpecialSlotStyle SelectStyle(object item);
     }
 }
+
+namespace Telerik.XamarinForms.Input
+{
+    public class TimeSlotTapEventArgs : EventArgs
+    {
+        public TimeSlotTapEventArgs(DateTime startTime, DateTime endTime)
+        {
+            StartTime = startTime;
+            EndTime = endTime;
+        }
+
+        public DateTime StartTime { get; }
+        public DateTime EndTime { get; }
+    }
+
+    public class AppointmentTapEventArgs : EventArgs
+    {
+        public AppointmentTapEventArgs(Appointment appointment)
+        {
+            Appointment = appointment;
+        }
+
+        public Appointment Appointment { get; }
+    }
+
+    /// <summary>
+    /// The scheduler: it lays AppointmentsSource and SpecialSlotsSource (styled by
+    /// SpecialSlotStyleSelector) on a time line and reports taps on a free time slot or an
+    /// appointment. SendSlotTapped and SendAppointmentTapped are what a finger on it does.
+    /// </summary>
+    public class RadScheduler : View
+    {
+        public static readonly BindableProperty AppointmentsSourceProperty = BindableProperty.Create(nameof(AppointmentsSource), typeof(System.Collections.IEnumerable), typeof(RadScheduler), null);
+        public static readonly BindableProperty SpecialSlotsSourceProperty = BindableProperty.Create(nameof(SpecialSlotsSource), typeof(System.Collections.IEnumerable), typeof(RadScheduler), null);
+        public static readonly BindableProperty SpecialSlotStyleSelectorProperty = BindableProperty.Create(nameof(SpecialSlotStyleSelector), typeof(SpecialSlotStyleSelector), typeof(RadScheduler), null);
+
+        public System.Collections.IEnumerable AppointmentsSource { get => (System.Collections.IEnumerable)GetValue(AppointmentsSourceProperty); set => SetValue(AppointmentsSourceProperty, value); }
+        public System.Collections.IEnumerable SpecialSlotsSource { get => (System.Collections.IEnumerable)GetValue(SpecialSlotsSourceProperty); set => SetValue(SpecialSlotsSourceProperty, value); }
+        public SpecialSlotStyleSelector SpecialSlotStyleSelector { get => (SpecialSlotStyleSelector)GetValue(SpecialSlotStyleSelectorProperty); set => SetValue(SpecialSlotStyleSelectorProperty, value); }
+
+        public event EventHandler<TimeSlotTapEventArgs> SlotTapped;
+        public event EventHandler<AppointmentTapEventArgs> AppointmentTapped;
+
+        public void SendSlotTapped(DateTime startTime, DateTime endTime)
+        {
+            SlotTapped?.Invoke(this, new TimeSlotTapEventArgs(startTime, endTime));
+        }
+
+        public void SendAppointmentTapped(Appointment appointment)
+        {
+            AppointmentTapped?.Invoke(this, new AppointmentTapEventArgs(appointment));
+        }
+    }
+}
