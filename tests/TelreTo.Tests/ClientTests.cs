@@ -9,23 +9,16 @@ namespace TelreTo.Tests
 {
     public class ClientTests
     {
-        static List<string> Shown(ContentPage page, System.Func<object, string> text) =>
-            Get(() => (Named<ListView>(page, "ListView").ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select(text).ToList());
+        static string[] Names(ClientListPage clients) => Items<ClientRecord>(clients).Select(c => c.FirstLast).ToArray();
 
         static ClientListPage OpenClients()
         {
             MainMenuNewTabs menu = LoginAs("ann@salon.example", "ann-pass");
             Tap(Named<Image>(menu, "buttonClients"));
             ClientListPage clients = Page<ClientListPage>();
-            Assert.True(Phone.WaitFor(() => Shown(clients, o => ((ClientRecord)o).FirstLast).Count == 4));
+            Assert.True(Phone.WaitFor(() => Names(clients).Length == 4));
             return clients;
         }
-
-        static void Pick(ContentPage page, System.Func<object, bool> which) => Do(() =>
-        {
-            ListView list = page.FindByName<ListView>("ListView");
-            list.SelectedItem = list.ItemsSource.Cast<object>().First(which);
-        });
 
         [Fact]
         public void SearchNarrowsTheList()
@@ -33,15 +26,15 @@ namespace TelreTo.Tests
             using (NewServer())
             {
                 ClientListPage clients = OpenClients();
-                Assert.Equal(new[] { "John Smith", "Maria Gomez", "Olivia O'Neil", "Peter Park" }, Shown(clients, o => ((ClientRecord)o).FirstLast));
+                Assert.Equal(new[] { "John Smith", "Maria Gomez", "Olivia O'Neil", "Peter Park" }, Names(clients));
 
                 SearchBar search = Named<SearchBar>(clients, "searchBar");
                 Do(() => search.Text = "gom");
-                Assert.True(Phone.WaitFor(() => Shown(clients, o => ((ClientRecord)o).FirstLast).SequenceEqual(new[] { "Maria Gomez" })));
+                Assert.True(Phone.WaitFor(() => Names(clients).SequenceEqual(new[] { "Maria Gomez" })));
 
                 Do(() => search.Text = "555-0222");
                 Do(() => ((ISearchBarController)search).OnSearchButtonPressed());
-                Assert.True(Phone.WaitFor(() => Shown(clients, o => ((ClientRecord)o).FirstLast).SequenceEqual(new[] { "Olivia O'Neil" })));
+                Assert.True(Phone.WaitFor(() => Names(clients).SequenceEqual(new[] { "Olivia O'Neil" })));
             }
         }
 
@@ -64,15 +57,15 @@ namespace TelreTo.Tests
                     add.FindByName<Entry>("edtCellPhone").Text = "555-0999";
                 });
                 Toolbar(add, "Save");
-                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == clients && Shown(clients, o => ((ClientRecord)o).FirstLast).Contains("Zoe D'Arcy")));
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == clients && Names(clients).Contains("Zoe D'Arcy")));
 
-                Pick(clients, o => ((ClientRecord)o).FirstLast == "Zoe D'Arcy");
+                Pick<ClientRecord>(clients, c => c.FirstLast == "Zoe D'Arcy");
                 ClientEditPage edit = Page<ClientEditPage>();
                 Assert.Equal("555-0999", Get(() => Named<Entry>(edit, "edtCellPhone").Text));
                 Do(() => edit.FindByName<Entry>("edtFirstName").Text = "Zoey");
                 Toolbar(edit, "Save");
-                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == clients && Shown(clients, o => ((ClientRecord)o).FirstLast).Contains("Zoey D'Arcy")));
-                Assert.DoesNotContain("Zoe D'Arcy", Shown(clients, o => ((ClientRecord)o).FirstLast));
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == clients && Names(clients).Contains("Zoey D'Arcy")));
+                Assert.DoesNotContain("Zoe D'Arcy", Names(clients));
             }
         }
 
@@ -82,24 +75,24 @@ namespace TelreTo.Tests
             using (NewServer())
             {
                 ClientListPage clients = OpenClients();
-                Pick(clients, o => ((ClientRecord)o).FirstLast == "Maria Gomez");
+                Pick<ClientRecord>(clients, c => c.FirstLast == "Maria Gomez");
                 ClientEditPage client = Page<ClientEditPage>();
 
                 Click(Named<Button>(client, "btnNotes"));
                 ClientNotesListPage notes = Page<ClientNotesListPage>();
-                Assert.True(Phone.WaitFor(() => Shown(notes, o => ((ClientNoteRecord)o).Notes).Count == 2));
+                Assert.True(Phone.WaitFor(() => Items<ClientNoteRecord>(notes).Length == 2));
                 Toolbar(notes, "Add");
                 ClientEditNotesPage note = Page<ClientEditNotesPage>();
                 Toolbar(note, "Save");
                 WaitForAlert("Warning: You must enter a note before saving.");
                 Do(() => note.FindByName<Editor>("edtNotes").Text = "Wants a fringe trim, don't go short.");
                 Toolbar(note, "Save");
-                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == notes && Shown(notes, o => ((ClientNoteRecord)o).Notes).Contains("Wants a fringe trim, don't go short.")));
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == notes && Items<ClientNoteRecord>(notes).Select(n => n.Notes).Contains("Wants a fringe trim, don't go short.")));
                 Do(() => notes.Navigation.PopAsync());
 
                 Click(Named<Button>(Page<ClientEditPage>(), "btnFormulas"));
                 ClientFormulaListPage formulas = Page<ClientFormulaListPage>();
-                Assert.True(Phone.WaitFor(() => Shown(formulas, o => ((FormulaRecord)o).Description).SequenceEqual(new[] { "Root touch-up" })));
+                Assert.True(Phone.WaitFor(() => Items<FormulaRecord>(formulas).Select(f => f.Description).SequenceEqual(new[] { "Root touch-up" })));
                 Toolbar(formulas, "Add");
                 ClientEditFormulaPage formula = Page<ClientEditFormulaPage>();
                 Do(() =>
@@ -108,9 +101,9 @@ namespace TelreTo.Tests
                     formula.FindByName<Editor>("edtFormula").Text = "9V + 5 vol, 20 min";
                 });
                 Toolbar(formula, "Save");
-                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == formulas && Shown(formulas, o => ((FormulaRecord)o).Description).Contains("Gloss")));
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == formulas && Items<FormulaRecord>(formulas).Select(f => f.Description).Contains("Gloss")));
 
-                Pick(formulas, o => ((FormulaRecord)o).Description == "Gloss");
+                Pick<FormulaRecord>(formulas, f => f.Description == "Gloss");
                 ClientEditFormulaPage view = Page<ClientEditFormulaPage>();
                 Assert.Equal("9V + 5 vol, 20 min", Get(() => Named<Editor>(view, "edtFormula").Text));
                 Assert.Empty(Get(() => view.ToolbarItems));

@@ -9,15 +9,6 @@ namespace TelreTo.Tests
 {
     public class ListTests
     {
-        static T[] Items<T>(ContentPage page) =>
-            Get(() => (Named<ListView>(page, "ListView").ItemsSource?.Cast<T>() ?? Enumerable.Empty<T>()).ToArray());
-
-        static void Pick<T>(ContentPage page, Func<T, bool> which) => Do(() =>
-        {
-            ListView list = page.FindByName<ListView>("ListView");
-            list.SelectedItem = list.ItemsSource.Cast<T>().First(which);
-        });
-
         static T OpenFromDrawer<T>(MainMenuNewTabs menu, string button) where T : ContentPage
         {
             Click(Named<Button>(menu, button));

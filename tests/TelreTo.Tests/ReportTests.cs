@@ -65,6 +65,8 @@ namespace TelreTo.Tests
             using (NewServer())
             {
                 var report = OpenReport<ReportComparison>("ann@salon.example", "ann-pass", "Comparison Reports");
+                // The first load (this year against the last) ends before the range changes.
+                Assert.True(Phone.WaitFor(() => Rows<ReportResult>(report).Length > 0 && !Named<Telerik.XamarinForms.Primitives.RadBusyIndicator>(report, "loadingPanel").IsBusy));
                 Do(() =>
                 {
                     Picker range = report.FindByName<Picker>("pickerRange");

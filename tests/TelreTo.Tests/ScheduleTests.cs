@@ -26,16 +26,6 @@ namespace TelreTo.Tests
         static SpecialSlot[] Slots(SchedulePage schedule) =>
             Get(() => Named<RadScheduler>(schedule, "scheduler").SpecialSlotsSource?.Cast<SpecialSlot>().ToArray() ?? new SpecialSlot[0]);
 
-        static void Pick<T>(ContentPage page, Func<T, bool> which)
-        {
-            Assert.True(Phone.WaitFor(() => page.FindByName<ListView>("ListView").ItemsSource != null));
-            Do(() =>
-            {
-                ListView list = page.FindByName<ListView>("ListView");
-                list.SelectedItem = list.ItemsSource.Cast<T>().First(which);
-            });
-        }
-
         /// <summary>
         /// Taps a free slot, answers the action sheet and returns the page it opens.
         /// </summary>

@@ -94,6 +94,26 @@ namespace TelreTo.Tests
         public static void Toolbar(Page page, string text) => Do(() =>
             ((IMenuItemController)page.ToolbarItems.First(item => item.Text == text)).Activate());
 
+        /// <summary>
+        /// The rows of the page's list (its ListView named "ListView").
+        /// </summary>
+        public static T[] Items<T>(ContentPage page) =>
+            Get(() => (page.FindByName<ListView>("ListView").ItemsSource?.Cast<T>() ?? Enumerable.Empty<T>()).ToArray());
+
+        /// <summary>
+        /// Taps the first row of the page's list that fits, once the list is filled.
+        /// </summary>
+        public static void Pick<T>(ContentPage page, Func<T, bool> which)
+        {
+            if (!Phone.WaitFor(() => Items<T>(page).Any(which)))
+                throw new Exception("No such row on " + page.GetType().Name);
+            Do(() =>
+            {
+                ListView list = page.FindByName<ListView>("ListView");
+                list.SelectedItem = list.ItemsSource.Cast<T>().First(which);
+            });
+        }
+
         public static void WaitForAlert(string text)
         {
             if (!Phone.WaitForAlert(text))
