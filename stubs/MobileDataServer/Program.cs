@@ -1,3 +1,4 @@
+// The console start of the replacement for the booking service's MobileData.aspx (see MobileDataServer.cs).
 using System;
 using System.Threading;
 

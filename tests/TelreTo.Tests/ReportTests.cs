@@ -54,7 +54,11 @@ namespace TelreTo.Tests
                 Assert.Equal("Retail=" + 54.ToString("F2") + " Service=" + 205.ToString("F2") + " Gift=" + 50.ToString("F2") +
                     " Clients=3 Services Scheduled=4 Prebooks=2", Figures());
 
-                Do(() => totals.FindByName<Telerik.XamarinForms.Input.RadDatePicker>("datePicker").Date = DateTime.Today.AddDays(10));
+                // The date button opens the hidden picker after its timer.
+                var datePicker = Named<Telerik.XamarinForms.Input.RadDatePicker>(totals, "datePicker");
+                Click(Named<Button>(totals, "btnDateStart"));
+                Assert.True(Phone.WaitFor(() => datePicker.IsOpen));
+                Do(() => datePicker.Date = DateTime.Today.AddDays(10));
                 WaitForAlert("Alert: No data to display.");
             }
         }
