@@ -2,7 +2,6 @@
 // Device.BeginInvokeOnMainThread, Device.StartTimer and TaskScheduler.FromCurrentSynchronizationContext use.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Threading;
 
 namespace StubPlatform
@@ -18,11 +17,6 @@ namespace StubPlatform
             thread.Start();
         }
 
-        /// <summary>
-        /// Exceptions that escaped a callback (an async void handler's, for one); a phone would crash.
-        /// </summary>
-        public List<Exception> Errors { get; } = new List<Exception>();
-
         public bool IsCurrent => Thread.CurrentThread == thread;
 
         void Loop()
@@ -36,7 +30,7 @@ namespace StubPlatform
                 }
                 catch (Exception e)
                 {
-                    lock (Errors) Errors.Add(e);
+                    // An exception that escaped a callback (an async void handler's, for one); a phone would crash.
                     Console.Error.WriteLine("Unhandled on the main thread: " + e);
                 }
             }

@@ -14,7 +14,6 @@ namespace StubPlatform
     {
         readonly Queue<string> answers = new Queue<string>();
         readonly List<string> alerts = new List<string>();
-        readonly List<Page> shown = new List<Page>();
         Page current;
 
         public Phone()
@@ -39,14 +38,6 @@ namespace StubPlatform
             get { lock (alerts) return alerts.ToArray(); }
         }
 
-        /// <summary>
-        /// Every page shown so far, in order.
-        /// </summary>
-        public Page[] ShownPages
-        {
-            get { lock (shown) return shown.ToArray(); }
-        }
-
         public Page CurrentPage => MainThread.Invoke(() => current);
 
         /// <summary>
@@ -63,15 +54,7 @@ namespace StubPlatform
         /// </summary>
         public void Load(Application application)
         {
-            MainThread.Invoke(() =>
-            {
-                application.PropertyChanged += (s, e) =>
-                {
-                    if (e.PropertyName == nameof(Application.MainPage))
-                        Attach(application.MainPage);
-                };
-                Attach(application.MainPage);
-            });
+            MainThread.Invoke(() => Attach(application.MainPage));
         }
 
         /// <summary>
@@ -121,7 +104,6 @@ namespace StubPlatform
             current?.SendDisappearing();
             current = page;
             page.IsPlatformEnabled = true;
-            lock (shown) shown.Add(page);
             Console.WriteLine("PAGE: " + page.GetType().FullName + " \"" + page.Title + "\"");
             page.SendAppearing();
         }
