@@ -218,6 +218,7 @@ namespace TelreTo.Views
             if (!cancelRefresh && pickerLocation.SelectedItem is SpinnerRecord location)
             {
                 CompanyId = location.Gid;
+                SetupOptions();
                 GetAppointmentData();
             }
         }

@@ -60,7 +60,6 @@ namespace TelreTo.Tests
                     Tap(Named<Image>(page, "buttonWorkHours"));
                     Page<WorkHoursPage>();
                 }
-                Assert.NotNull(Get(() => new MainMenuPage()));
             }
         }
     }

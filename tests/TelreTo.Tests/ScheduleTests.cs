@@ -43,6 +43,12 @@ namespace TelreTo.Tests
             Do(() => Named<RadScheduler>(schedule, "scheduler").SendAppointmentTapped(Shown(schedule).First(a => a.ApptDetailId == id)));
         }
 
+        static void Choose(SchedulePage schedule, string picker, string description) => Do(() =>
+        {
+            Picker named = Named<Picker>(schedule, picker);
+            named.SelectedItem = named.ItemsSource.Cast<SpinnerRecord>().First(r => r.Description == description);
+        });
+
         static AddAppointmentView PickClientAndService(AddAppointmentView add, string client, string service)
         {
             Tap(Named<Label>(add, "lblClient"));
@@ -83,6 +89,13 @@ namespace TelreTo.Tests
                 Tap(Named<Image>(Page<MainMenuNewTabs>(), "buttonAppts"));
                 SchedulePage again = Page<SchedulePage>();
                 Assert.True(Phone.WaitFor(() => Slots(again).Length == 7 && Shown(again).Length == 5));
+
+                // Another location lists its own employees.
+                Choose(again, "pickerLocation", "Uptown");
+                Assert.True(Phone.WaitFor(() => Get(() => Named<Picker>(again, "pickerEmployee").ItemsSource.Cast<SpinnerRecord>().Any(e => e.Description == "Dan Ford"))));
+                Choose(again, "pickerEmployee", "Dan Ford");
+                Assert.True(Phone.WaitFor(() => Shown(again).Length == 1 && Shown(again)[0].ApptDetailId == "5005"));
+                Assert.Equal(today.AddHours(14), Shown(again)[0].StartDate);
             }
         }
 
