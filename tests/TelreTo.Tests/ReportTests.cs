@@ -45,11 +45,7 @@ namespace TelreTo.Tests
                 Assert.Equal("Retail=" + 36.ToString("F2") + " Service=" + 165.ToString("F2") + " Gift=" + 50.ToString("F2") +
                     " Clients=2 Services Scheduled=2 Prebooks=1", Figures());
 
-                Do(() =>
-                {
-                    Picker picker = totals.FindByName<Picker>("pickerType");
-                    picker.SelectedItem = picker.ItemsSource.Cast<SpinnerRecord>().First(r => r.Description == "Business Daily Totals");
-                });
+                Choose(totals, "pickerType", "Business Daily Totals");
                 Assert.True(Phone.WaitFor(() => Figures().StartsWith("Retail=" + 54.ToString("F2") + " ")));
                 Assert.Equal("Retail=" + 54.ToString("F2") + " Service=" + 205.ToString("F2") + " Gift=" + 50.ToString("F2") +
                     " Clients=3 Services Scheduled=4 Prebooks=2", Figures());

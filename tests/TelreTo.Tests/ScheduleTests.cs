@@ -43,12 +43,6 @@ namespace TelreTo.Tests
             Do(() => Named<RadScheduler>(schedule, "scheduler").SendAppointmentTapped(Shown(schedule).First(a => a.ApptDetailId == id)));
         }
 
-        static void Choose(SchedulePage schedule, string picker, string description) => Do(() =>
-        {
-            Picker named = Named<Picker>(schedule, picker);
-            named.SelectedItem = named.ItemsSource.Cast<SpinnerRecord>().First(r => r.Description == description);
-        });
-
         static AddAppointmentView PickClientAndService(AddAppointmentView add, string client, string service)
         {
             Tap(Named<Label>(add, "lblClient"));

@@ -91,6 +91,15 @@ namespace TelreTo.Tests
 
         public static void Click(Button button) => Do(() => ((IButtonController)button).SendClicked());
 
+        /// <summary>
+        /// Selects the picker's item with this text.
+        /// </summary>
+        public static void Choose(Element page, string picker, string description) => Do(() =>
+        {
+            Picker named = page.FindByName<Picker>(picker);
+            named.SelectedItem = named.ItemsSource.Cast<SpinnerRecord>().First(r => r.Description == description);
+        });
+
         public static void Toolbar(Page page, string text) => Do(() =>
             ((IMenuItemController)page.ToolbarItems.First(item => item.Text == text)).Activate());
 
