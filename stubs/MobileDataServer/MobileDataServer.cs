@@ -87,7 +87,17 @@ namespace MobileDataServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Serve(context);
+                    }
+                    catch (Exception)
+                    {
+                        // The server was stopped, or the caller went away, while this request was answered.
+                    }
+                });
             }
         }
 
