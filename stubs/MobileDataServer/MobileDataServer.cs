@@ -24,6 +24,7 @@ namespace MobileDataServer
         readonly Seed data;
         readonly DateTime today = DateTime.Today;
         bool paid;
+        volatile bool stopped;
         int nextId = 9000;
 
         public MobileDataServer(int port = 0, string seedPath = null)
@@ -62,6 +63,7 @@ namespace MobileDataServer
 
         public void Dispose()
         {
+            stopped = true;
             listener.Close();
         }
 
@@ -93,9 +95,9 @@ namespace MobileDataServer
                     {
                         Serve(context);
                     }
-                    catch (Exception)
+                    catch (Exception) when (stopped)
                     {
-                        // The server was stopped, or the caller went away, while this request was answered.
+                        // The server was stopped while this request was answered: nobody waits for the answer.
                     }
                 });
             }
