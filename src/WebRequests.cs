@@ -156,7 +156,8 @@ namespace TelreTo
 
             string outResult = Settings.GetResponseData(paramText, true);
 
-            return true; // the response is not checked
+            outError = GetErrorFromPacket(outResult);
+            return outError == "";
         }
 
         public static bool AddUpdateBlock(CustomAppointment appointment, out string outError)

@@ -303,8 +303,19 @@ namespace TelreTo.Views
                 await Task.Run(() =>
                 {
                     string outError = "";
-                    WebRequests.CancelAppointment(Settings.ConvertToIntSafe(appt.ApptDetailId), Settings.gCompanyRecord.EmployeeId, out outError);
-                    Device.BeginInvokeOnMainThread(() => GetAppointmentData());
+                    bool cancelled = WebRequests.CancelAppointment(Settings.ConvertToIntSafe(appt.ApptDetailId), Settings.gCompanyRecord.EmployeeId, out outError);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (outError.ToLower().Contains("login:"))
+                        {
+                            Application.Current.MainPage.DisplayAlert("Login Error", outError.Replace("LOGIN:", ""), "OK");
+                            Application.Current.MainPage.Navigation.PopToRootAsync();
+                            return;
+                        }
+                        if (!cancelled)
+                            DisplayAlert("Alert", outError, "OK");
+                        GetAppointmentData();
+                    });
                 });
             }
             finally

@@ -138,7 +138,7 @@ namespace TelreTo.Tests
         [Fact]
         public void EditAnAppointmentsNotesAndCancelOne()
         {
-            using (NewServer())
+            using (var server = NewServer())
             {
                 SchedulePage schedule = OpenSchedule("ann@salon.example", "ann-pass");
                 Assert.True(Phone.WaitFor(() => Shown(schedule).Length == 4));
@@ -154,6 +154,12 @@ namespace TelreTo.Tests
 
                 TapAppointment(schedule, "5001", "Cancel Appointment");
                 Assert.True(Phone.WaitFor(() => Shown(schedule).Length == 2 && !Shown(schedule).Any(a => a.ApptDetailId == "5001")));
+
+                // Cancelled at the front desk while this phone still shows it: the refusal is told.
+                server.Handle("<root><tenantid>1001</tenantid><username>ben@salon.example</username><password>ben-pass</password>" +
+                    "<command>deleteappointment</command><param1>5002</param1><param2>12</param2></root>", "127.0.0.1", "");
+                TapAppointment(schedule, "5002", "Cancel Appointment");
+                WaitForAlert("Alert: Could not find appointment 5002.");
             }
         }
 
