@@ -160,7 +160,7 @@ namespace TelreTo
             return outError == "";
         }
 
-        public static bool AddUpdateBlock(CustomAppointment appointment, out string outError)
+        public static bool AddUpdateBlock(CustomAppointment appointment, int apptTimeSlot, out string outError)
         {
             outError = "";
 
@@ -180,7 +180,7 @@ namespace TelreTo
                                 "<param4>" + Settings.UrlEncode(appointment.StartDate.ToString("HH:mm") + ":00") + "</param4>" +
                                 "<param5>" + Settings.UrlEncode(appointment.EndDate.ToString("HH:mm") + ":00") + "</param5>" +
                                 "<param6>" + Settings.UrlEncode(Settings.CleanString(appointment.Notes)) + "</param6>"+
-                                "<param7>" + Settings.UrlEncode(appointment.ApptDetailId) + "</param7>" +
+                                "<param7>" + apptTimeSlot.ToString() + "</param7>" +
                                 "<param8>" + Settings.UrlEncode(appointment.ApptDetailId) + "</param8>";
 
             string outResult = Settings.GetResponseData(paramText, true);

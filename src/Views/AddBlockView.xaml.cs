@@ -11,6 +11,7 @@ namespace TelreTo.Views
         //************************************************************
         TelreTo.Models.CustomAppointment appointmentDetails;
         SchedulePage ParentPage;
+        int ApptTimeSlotMinutes = 15;
 
         //************************************************************
         public AddBlockView(SchedulePage parentPage)
@@ -31,6 +32,7 @@ namespace TelreTo.Views
             InitializeComponent();
             ParentPage = parentPage;
             appointmentDetails = appt;
+            ApptTimeSlotMinutes = apptTimeSlotMinutes;
 
             if (appt != null)
             {
@@ -78,7 +80,7 @@ namespace TelreTo.Views
 
             appointmentDetails.StartDate = dtStart;
             appointmentDetails.EndDate = dtEnd;
-            appointmentDetails.Notes = edtNotes.Text;
+            appointmentDetails.Notes = edtNotes.Text ?? "";
 
             // An empty or whitespace-only notes entry is saved with a default label rather than
             // blank.
@@ -124,7 +126,7 @@ namespace TelreTo.Views
                     string outError = "";
                     // Runs on a worker thread; outError starts empty so the empty check below can
                     // tell a silent failure from a server message.
-                    bool success = WebRequests.AddUpdateBlock(appointmentDetails, out outError);
+                    bool success = WebRequests.AddUpdateBlock(appointmentDetails, ApptTimeSlotMinutes, out outError);
 
                     // Alerts, navigation and parent refresh touch the UI, so they are queued back
                     // onto the main thread.

@@ -165,6 +165,8 @@ namespace MobileDataServer
             TimeSpan end = ParseTime(request.Param(5));
             if (end <= start)
                 throw new Refusal("A block must end after it starts.");
+            if (Minutes(request.Param(7)) != location.SlotMinutes)
+                throw new Refusal("The calendar time slot " + request.Param(7) + " is not the location's " + location.SlotMinutes + " minutes.");
 
             block.Location = location.Id;
             block.Employee = employee.Id;

@@ -125,13 +125,18 @@ namespace TelreTo.Tests
                 SchedulePage schedule = OpenSchedule("ann@salon.example", "ann-pass");
                 DateTime slot = DateTime.Today.AddDays(1).AddHours(15);
                 AddBlockView block = TapSlot<AddBlockView>(schedule, slot, 15, "Add Block");
-                Do(() => block.FindByName<RadEntry>("edtNotes").Text = "Team meeting");
                 Toolbar(block, "Save");
                 Assert.True(Phone.WaitFor(() => Phone.CurrentPage == schedule && Shown(schedule).Any(a => a.StartDate == slot)));
                 CustomAppointment shown = Shown(schedule).First(a => a.StartDate == slot);
                 Assert.Equal("A", shown.Block);
-                Assert.Equal("Team meeting", shown.Title);
+                Assert.Equal("Blocked Time", shown.Title);
                 Assert.Equal(slot.AddMinutes(15), shown.EndDate);
+
+                TapAppointment(schedule, shown.ApptDetailId, "Edit");
+                AddBlockView edit = Page<AddBlockView>();
+                Do(() => edit.FindByName<RadEntry>("edtNotes").Text = "Team meeting");
+                Toolbar(edit, "Save");
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage == schedule && Shown(schedule).Any(a => a.ApptDetailId == shown.ApptDetailId && a.Title == "Team meeting")));
             }
         }
 
