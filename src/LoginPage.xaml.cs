@@ -106,7 +106,7 @@ namespace TelreTo
                        // An empty response counts as a failure even when no exception was thrown.
                        if (bError == false && responseString != "")
                        {
-                           ContinueLogin(responseString);
+                           await ContinueLogin(responseString);
                        }
                        else
                        {
@@ -127,7 +127,7 @@ namespace TelreTo
            });
         }
 
-        private async void ContinueLogin(string sMessage)
+        private async Task ContinueLogin(string sMessage)
         {
             if (Settings.GetError(sMessage) != "")
             {
