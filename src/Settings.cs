@@ -323,6 +323,22 @@ namespace TelreTo
             try
             {
                 string url = "";
+                string sPacket = sXml;
+
+                // A wrapped packet is built first: when no server is cached, the re-login in
+                // WrapXml looks it up, and the address below is made from it. An exception thrown
+                // by WrapXml is reported as <loginerror>.
+                try
+                {
+                    if (bWrap)
+                    {
+                        sPacket = WrapXml(sXml);
+                    }
+                }
+                catch(Exception ex)
+                {
+                    return "<root><loginerror>" + ex.Message + "</loginerror></root>";
+                }
 
                 if(sXml.Contains("getproperserver"))
                 {
@@ -345,20 +361,12 @@ namespace TelreTo
 
                 try
                 {
-                    if (bWrap)
-                    {
-                        requestWriter.WriteLine(WrapXml(sXml));
-                    }
-                    else
-                    {
-                        requestWriter.WriteLine(sXml);
-                    }
+                    requestWriter.WriteLine(sPacket);
                 }
                 catch(Exception ex)
                 {
-                    // A failure while writing, including an exception thrown by WrapXml, is
-                    // reported as <loginerror>. The non-empty sReturn then skips the response read
-                    // below.
+                    // A failure while writing is reported as <loginerror>. The non-empty sReturn
+                    // then skips the response read below.
                     sReturn = "<root><loginerror>" + ex.Message + "</loginerror></root>";
                 }
                 finally
