@@ -209,9 +209,8 @@ namespace TelreTo
             if (outError != "")
                 return false;
 
-            // This check matches the word "success" anywhere in the response, which is looser than
-            // the <success>1</success> test used for appointments.
-            if (outResult.IndexOf("success") > -1)
+            // Success is only the literal "<success>1</success>", as for appointments.
+            if (outResult.IndexOf("<success>1</success>") > -1)
                 return true;
             else
                 return false;
@@ -858,6 +857,9 @@ namespace TelreTo
                     }
                 }
 
+                // Neither element, such as a <loginerror>: the client was not added.
+                outError = GetErrorFromPacket(outResult);
+                return false;
 
             }
             else
