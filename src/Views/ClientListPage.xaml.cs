@@ -17,6 +17,7 @@ namespace TelreTo.Views
         private AddAppointmentView ReturnPage;
         private Type ReturnType = null;
         private CancellationTokenSource throttleCts = new CancellationTokenSource();
+        private int searchCount = 0;
 
         public ClientListPage()
         {
@@ -35,6 +36,8 @@ namespace TelreTo.Views
 
         private async void SetupClients(string searchText)
         {
+            // Only the latest search fills the list and clears the busy indicator.
+            int search = ++searchCount;
             try
             {
                 if (searchBar.Text == null)
@@ -51,6 +54,8 @@ namespace TelreTo.Views
                     var clientList = from client in WebRequests.GetClientListFiltered(searchText, out outError) orderby client.FirstLast select client;
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        if (search != searchCount)
+                            return;
                         // outError is lowercased for the check but "LOGIN:" is removed
                         // case-sensitively, so only the upper-case prefix is stripped from the
                         // alert text.
@@ -70,7 +75,8 @@ namespace TelreTo.Views
             {
                 // The await returns once the main-thread callback is queued, not run, so the busy
                 // indicator can clear before ItemsSource changes.
-                loadingPanel.IsBusy = false;
+                if (search == searchCount)
+                    loadingPanel.IsBusy = false;
             }
         }
 

@@ -12,6 +12,7 @@ namespace TelreTo.Views
     public partial class EmployeeListPage : ContentPage
     {
         CancellationTokenSource throttleCts = new CancellationTokenSource();
+        int searchCount = 0;
         AddAppointmentView ReturnPage;
         TaskEditPage TaskReturnPage;
         Type ReturnType;
@@ -50,6 +51,8 @@ namespace TelreTo.Views
         /// </summary>
         private async void SetupEmployees(string searchText)
         {
+            // Only the latest search fills the list and clears the busy indicator.
+            int search = ++searchCount;
             try
             {
                 // Turns a null search text into an empty string so later reads of the search bar
@@ -68,6 +71,10 @@ namespace TelreTo.Views
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        if (search != searchCount)
+                        {
+                            return;
+                        }
                         // Any error containing "login:" in any case shows an alert and returns to
                         // the root page without touching the list.
                         if (outError.ToLower().Contains("login:"))
@@ -90,9 +97,12 @@ namespace TelreTo.Views
             }
             finally
             {
-                // Runs after the worker task finishes or throws, so the spinner is always cleared;
-                // the list update may be queued and still pending then.
-                loadingPanel.IsBusy = false;
+                // Runs after the worker task finishes or throws, so the latest search always clears
+                // the spinner; the list update may be queued and still pending then.
+                if (search == searchCount)
+                {
+                    loadingPanel.IsBusy = false;
+                }
             }
         }
 

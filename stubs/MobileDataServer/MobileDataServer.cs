@@ -21,6 +21,7 @@ namespace MobileDataServer
         readonly HttpListener listener = new HttpListener();
         readonly object gate = new object();
         readonly List<string> commands = new List<string>();
+        readonly Dictionary<string, ManualResetEventSlim> holds = new Dictionary<string, ManualResetEventSlim>();
         readonly Seed data;
         readonly DateTime today = DateTime.Today;
         bool paid;
@@ -40,7 +41,8 @@ namespace MobileDataServer
         public string Url => "http://127.0.0.1:" + Port + "/Services/MobileData.aspx";
 
         /// <summary>
-        /// Every command received so far, with its parameters, as "command tenantid=… param1=…".
+        /// Every command received so far, with its parameters in the order sent: "tenantid=… command
+        /// param1=…" for a wrapped command, "validate tenantid=…" for a validation.
         /// </summary>
         public string[] Commands
         {
@@ -55,6 +57,20 @@ namespace MobileDataServer
             lock (gate) paid = true;
         }
 
+        /// <summary>
+        /// For a test: the answer to the command with this description (as Commands shows it) waits
+        /// until Release, as a slow answer would.
+        /// </summary>
+        public void Hold(string command)
+        {
+            lock (gate) holds[command] = new ManualResetEventSlim();
+        }
+
+        public void Release(string command)
+        {
+            lock (gate) holds[command].Set();
+        }
+
         public void Start()
         {
             listener.Start();
@@ -64,6 +80,9 @@ namespace MobileDataServer
         public void Dispose()
         {
             stopped = true;
+            lock (gate)
+                foreach (var hold in holds.Values)
+                    hold.Set();
             listener.Close();
         }
 
@@ -140,9 +159,15 @@ namespace MobileDataServer
             }
 
             var request = new Request(root);
+            ManualResetEventSlim held;
             lock (gate)
             {
                 commands.Add(request.Describe());
+                holds.TryGetValue(request.Describe(), out held);
+            }
+            held?.Wait();
+            lock (gate)
+            {
                 try
                 {
                     switch (request.Command)
