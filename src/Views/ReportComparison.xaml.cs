@@ -12,6 +12,7 @@ namespace TelreTo.Views
     public partial class ReportComparison : ContentPage
     {
         bool cancelRefresh;
+        int loadCount = 0;
         List<SpinnerRecord> pickerTypeList;
         SpinnerRecord pickerTypeSelectedItem;
         List<SpinnerRecord> pickerRangeList;
@@ -61,6 +62,8 @@ namespace TelreTo.Views
 
         async void SetupReports()
         {
+            // Only the latest load fills the grid and clears the busy indicator.
+            int load = ++loadCount;
             try
             {
                 loadingPanel.IsBusy = true;
@@ -97,15 +100,16 @@ namespace TelreTo.Views
                         //Prior - Week
                         int iWeek = WeekOfYearISO8601(DateTime.Now);
                         // The ISO-named helpers count weeks from Sunday: the week number is taken
-                        // from the Thursday of the current week, and the week start found is
-                        // always a Sunday.
-                        DateTime firstDayOfWeek = FirstDateOfWeekISO8601(DateTime.Now.Year, iWeek);
+                        // from the Thursday of the current week, so it is a week of that
+                        // Thursday's year, and the week start found is always a Sunday.
+                        int iYear = DateTime.Now.AddDays(4 - (int)DateTime.Now.DayOfWeek).Year;
+                        DateTime firstDayOfWeek = FirstDateOfWeekISO8601(iYear, iWeek);
                         int dayDiff = (DateTime.Now - firstDayOfWeek).Days;
                         currentStart = firstDayOfWeek;
                         currentEnd = DateTime.Now;
                         // Last year's week with the same number is stretched by the same count of
                         // days as this week, so both ranges cover equal weekdays.
-                        previousStart = FirstDateOfWeekISO8601(DateTime.Now.Year - 1, iWeek);
+                        previousStart = FirstDateOfWeekISO8601(iYear - 1, iWeek);
                         previousEnd = previousStart.AddDays(dayDiff);
                     }
                     else if (pickerRangeSelectedItem.Gid == "P4")
@@ -140,7 +144,8 @@ namespace TelreTo.Views
                     {
                         //Last - Week
                         int iWeek = WeekOfYearISO8601(DateTime.Now);
-                        currentStart = FirstDateOfWeekISO8601(DateTime.Now.Year, iWeek);
+                        int iYear = DateTime.Now.AddDays(4 - (int)DateTime.Now.DayOfWeek).Year;
+                        currentStart = FirstDateOfWeekISO8601(iYear, iWeek);
                         currentEnd = DateTime.Now;
                         previousStart = currentStart.AddDays(-7);
                         // Previous week is the seven days, Sunday to Saturday, before the current
@@ -162,12 +167,17 @@ namespace TelreTo.Views
                     previousStart = StartOfDay(previousStart);
                     previousEnd = EndOfDay(previousEnd);
 
-                    // outError from this call is overwritten when the total call below runs, so
-                    // only the last error is checked on the main thread.
+                    // An error from this call is kept when the total call below also runs, so a
+                    // login error here still reaches the check on the main thread.
                     dtReport = WebRequests.GetReportTotals(false, pickerTypeSelectedItem.Gid, pickerRangeSelectedItem.Gid, currentStart.ToString("yyyy-MM-dd"), currentEnd.ToString("yyyy-MM-dd"), previousStart.ToString("yyyy-MM-dd"), previousEnd.ToString("yyyy-MM-dd"), Settings.gCompanyRecord.EmployeeId, out outError);
                     if (Settings.gCompanyRecord.SecViewAllEmployeesOnReports)
                     {
-                        List<ReportResult> dtTotal = WebRequests.GetReportTotals(true, pickerTypeSelectedItem.Gid, pickerRangeSelectedItem.Gid, currentStart.ToString("yyyy-MM-dd"), currentEnd.ToString("yyyy-MM-dd"), previousStart.ToString("yyyy-MM-dd"), previousEnd.ToString("yyyy-MM-dd"), Settings.gCompanyRecord.EmployeeId, out outError);
+                        string totalError = "";
+                        List<ReportResult> dtTotal = WebRequests.GetReportTotals(true, pickerTypeSelectedItem.Gid, pickerRangeSelectedItem.Gid, currentStart.ToString("yyyy-MM-dd"), currentEnd.ToString("yyyy-MM-dd"), previousStart.ToString("yyyy-MM-dd"), previousEnd.ToString("yyyy-MM-dd"), Settings.gCompanyRecord.EmployeeId, out totalError);
+                        if (outError == "")
+                        {
+                            outError = totalError;
+                        }
                         if (dtTotal != null && dtTotal.Count > 0)
                         {
                             // The total row is put at index 0 so it shows above the employee rows;
@@ -195,6 +205,10 @@ namespace TelreTo.Views
                     //Set the data to the grid
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        if (load != loadCount)
+                        {
+                            return;
+                        }
                         // The check ignores case, but Replace only strips the upper-case "LOGIN:"
                         // prefix, so other casings stay in the alert text.
                         if (outError.ToLower().Contains("login:"))
@@ -218,9 +232,12 @@ namespace TelreTo.Views
             }
             finally
             {
-                // The busy indicator is cleared when the background task ends, which can be before
-                // the queued grid update has run.
-                loadingPanel.IsBusy = false;
+                // The busy indicator is cleared when the latest load's background task ends, which
+                // can be before the queued grid update has run.
+                if (load == loadCount)
+                {
+                    loadingPanel.IsBusy = false;
+                }
             }
         }
 
@@ -245,9 +262,9 @@ namespace TelreTo.Views
         {
             int iDOW = (int)System.Globalization.CultureInfo.CurrentCulture.Calendar.GetDayOfWeek(date);
             var day = iDOW;
-            // Days are shifted to the Thursday of the same week, with Sunday counted as day 7,
-            // e.g. Sunday goes back 3 days and Monday goes forward 3.
-            return System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date.AddDays(4 - (day == 0 ? 7 : day)), System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+            // Days are shifted to the Thursday of the same Sunday-to-Saturday week, e.g. Sunday
+            // goes forward 4 days and Saturday back 2.
+            return System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date.AddDays(4 - day), System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
         }
 
         public static DateTime FirstDateOfWeekISO8601(int year, int weekOfYear)

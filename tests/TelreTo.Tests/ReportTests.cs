@@ -62,7 +62,7 @@ namespace TelreTo.Tests
         [Fact]
         public void ComparisonRowsAndPercentChange()
         {
-            using (NewServer())
+            using (var server = NewServer())
             {
                 var report = OpenReport<ReportComparison>("ann@salon.example", "ann-pass", "Comparison Reports");
                 // The first load (this year against the last) ends before the range changes.
@@ -79,6 +79,14 @@ namespace TelreTo.Tests
                     " % | Ben Cole " + 40.ToString("F2") + " n/a | Cara Diaz " + 0.ToString("F2") + " 0.0 % | Dan Ford " + 0.ToString("F2") + " -100 %", Table());
                 Assert.Equal("#94c43a", Rows<ReportResult>(report)[1].ItemColor);
                 Assert.Equal("#d04b68", Rows<ReportResult>(report)[4].ItemColor);
+
+                // This week runs from its Sunday to today, on a Sunday too; last week is the seven days before.
+                Choose(report, "pickerRange", "Last / Current Week");
+                DateTime sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+                string week = "tenantid=1001 getreportstat param1=SS param2=L3 param3=USERS param4=" + sunday.ToString("yyyy-MM-dd") + " param5=" + DateTime.Today.ToString("yyyy-MM-dd") +
+                    " param6=" + sunday.AddDays(-7).ToString("yyyy-MM-dd") + " param7=" + sunday.AddDays(-1).ToString("yyyy-MM-dd") + " param8=11";
+                Assert.True(Phone.WaitFor(() => server.Commands.Any(c => c.StartsWith("tenantid=1001 getreportstat param1=SS param2=L3"))));
+                Assert.Contains(week, server.Commands);
             }
         }
 
