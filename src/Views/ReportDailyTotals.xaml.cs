@@ -17,6 +17,7 @@ namespace TelreTo.Views
         bool cancelRefresh;
         List<SpinnerRecord> pickerTypeList;
         SpinnerRecord pickerTypeSelectedItem;
+        int loadCount = 0;
 
         public ReportDailyTotals()
         {
@@ -41,10 +42,12 @@ namespace TelreTo.Views
         }
 
         /// <summary>
-        /// async void, so callers cannot await it; overlapping calls may finish in any order.
+        /// async void, so callers cannot await it; overlapping calls may finish in any order, and
+        /// only the latest fills the grid and clears the busy indicator.
         /// </summary>
         private async void SetupReports()
         {
+            int load = ++loadCount;
             try 
             { 
                 loadingPanel.IsBusy = true;
@@ -59,6 +62,10 @@ namespace TelreTo.Views
                     // touched there.
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        if (load != loadCount)
+                        {
+                            return;
+                        }
                         // A login error is detected case-insensitively, but only the uppercase
                         // "LOGIN:" prefix is stripped from the message shown.
                         if (outError.ToLower().Contains("login:"))
@@ -67,13 +74,12 @@ namespace TelreTo.Views
                             Application.Current.MainPage.Navigation.PopToRootAsync();
                             return;
                         }
-                        // An empty result keeps the previous rows in the grid and only shows a
-                        // notice.
+                        // An empty result clears the previous rows and shows a notice.
                         if (dtReport.Count > 0)
                         {
                             grid.ItemsSource = dtReport;
                         }
-                        else { DisplayAlert("Alert", "No data to display.", "OK"); }
+                        else { grid.ItemsSource = null; DisplayAlert("Alert", "No data to display.", "OK"); }
 
                         return;
                     });
@@ -81,7 +87,10 @@ namespace TelreTo.Views
             }
             finally
             {
-                loadingPanel.IsBusy = false;
+                if (load == loadCount)
+                {
+                    loadingPanel.IsBusy = false;
+                }
             }
         }
 

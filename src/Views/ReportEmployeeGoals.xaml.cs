@@ -63,7 +63,10 @@ namespace TelreTo.Views
                             grid.ItemsSource = dtReport;
                         }
                         else
+                        {
+                            grid.ItemsSource = null;
                             this.DisplayAlert("Alert", "No data to display.", "OK");
+                        }
                     });
                 });
             }
