@@ -172,7 +172,7 @@ namespace TelreTo.Views
         //--------------------------------------------------------
         void CloseTapped(object sender, EventArgs e)
         {
-            Navigation.PopModalAsync();
+            Navigation.PopAsync();
         }
 
         //************************************************************

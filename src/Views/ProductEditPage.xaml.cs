@@ -32,9 +32,9 @@ namespace TelreTo.Views
 
         async void Cancel_Clicked(object sender, System.EventArgs e)
         {
-            // This only works if the page was pushed modally. Pushing it onto the normal
-            // navigation stack would make this pop fail.
-            await Navigation.PopModalAsync();
+            // The product list pushes this page onto the navigation stack, so it is popped from
+            // there.
+            await Navigation.PopAsync();
         }
     }
 }

@@ -37,7 +37,7 @@ namespace TelreTo.Views
 
         async void Cancel_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PopModalAsync();
+            await Navigation.PopAsync();
         }
         private async void btnSave_Clicked(object sender, EventArgs e)
         {
