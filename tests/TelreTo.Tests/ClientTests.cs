@@ -37,17 +37,8 @@ namespace TelreTo.Tests
                 Assert.True(Phone.WaitFor(() => Names(clients).SequenceEqual(new[] { "Olivia O'Neil" })));
 
                 // A slower earlier search answered while a newer one runs fills nothing and leaves the page busy.
-                server.Hold("tenantid=1001 clientlistfiltered param1=o");
-                server.Hold("tenantid=1001 clientlistfiltered param1=park");
-                Do(() => search.Text = "o");
-                Assert.True(Phone.WaitFor(() => server.Commands.Contains("tenantid=1001 clientlistfiltered param1=o")));
-                Do(() => search.Text = "park");
-                Assert.True(Phone.WaitFor(() => server.Commands.Contains("tenantid=1001 clientlistfiltered param1=park")));
-                server.Release("tenantid=1001 clientlistfiltered param1=o");
-                var busy = Named<Telerik.XamarinForms.Primitives.RadBusyIndicator>(clients, "loadingPanel");
-                Assert.False(Phone.WaitFor(() => !busy.IsBusy || Names(clients).Length > 1, 1500));
-                server.Release("tenantid=1001 clientlistfiltered param1=park");
-                Assert.True(Phone.WaitFor(() => Names(clients).SequenceEqual(new[] { "Peter Park" }) && !busy.IsBusy));
+                SearchAnsweredOutOfTurn(server, clients, "clientlistfiltered", "o", "park", () => Names(clients).Length > 1);
+                Assert.True(Phone.WaitFor(() => Names(clients).SequenceEqual(new[] { "Peter Park" })));
             }
         }
 

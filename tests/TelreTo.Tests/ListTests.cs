@@ -24,17 +24,8 @@ namespace TelreTo.Tests
                 Assert.True(Phone.WaitFor(() => Items<EmployeeRecord>(employees).Length == 4));
 
                 // A slower earlier search answered while a newer one runs fills nothing and leaves the page busy.
-                server.Hold("tenantid=1001 employeelistfiltered param1=dan");
-                server.Hold("tenantid=1001 employeelistfiltered param1=cole");
-                Do(() => employees.FindByName<SearchBar>("searchBar").Text = "dan");
-                Assert.True(Phone.WaitFor(() => server.Commands.Contains("tenantid=1001 employeelistfiltered param1=dan")));
-                Do(() => employees.FindByName<SearchBar>("searchBar").Text = "cole");
-                Assert.True(Phone.WaitFor(() => server.Commands.Contains("tenantid=1001 employeelistfiltered param1=cole")));
-                server.Release("tenantid=1001 employeelistfiltered param1=dan");
-                var busy = Named<Telerik.XamarinForms.Primitives.RadBusyIndicator>(employees, "loadingPanel");
-                Assert.False(Phone.WaitFor(() => !busy.IsBusy || Items<EmployeeRecord>(employees).Length != 4, 1500));
-                server.Release("tenantid=1001 employeelistfiltered param1=cole");
-                Assert.True(Phone.WaitFor(() => Items<EmployeeRecord>(employees).Select(e => e.FirstLast).SequenceEqual(new[] { "Ben Cole" }) && !busy.IsBusy));
+                SearchAnsweredOutOfTurn(server, employees, "employeelistfiltered", "dan", "cole", () => Items<EmployeeRecord>(employees).Length != 4);
+                Assert.True(Phone.WaitFor(() => Items<EmployeeRecord>(employees).Select(e => e.FirstLast).SequenceEqual(new[] { "Ben Cole" })));
 
                 Pick<EmployeeRecord>(employees, e => e.EmployeeId == "12");
                 EmployeeEditPage detail = Page<EmployeeEditPage>();

@@ -123,6 +123,31 @@ namespace TelreTo.Tests
             });
         }
 
+        /// <summary>
+        /// Types an older search and a newer one into the page's search bar while the server holds
+        /// both answers, then answers the older one first: that stale answer must neither fill the
+        /// list (stale) nor clear the busy indicator. Then answers the newer one.
+        /// </summary>
+        public static void SearchAnsweredOutOfTurn(MobileDataServer.MobileDataServer server, ContentPage page, string command, string older, string newer, Func<bool> stale)
+        {
+            string Search(string text) => "tenantid=1001 " + command + " param1=" + text;
+            server.Hold(Search(older));
+            server.Hold(Search(newer));
+            foreach (string text in new[] { older, newer })
+            {
+                Do(() => page.FindByName<SearchBar>("searchBar").Text = text);
+                if (!Phone.WaitFor(() => server.Commands.Contains(Search(text))))
+                    throw new Exception("No search for " + text);
+            }
+            server.Release(Search(older));
+            var busy = Named<Telerik.XamarinForms.Primitives.RadBusyIndicator>(page, "loadingPanel");
+            if (Phone.WaitFor(() => !busy.IsBusy || stale(), 1500))
+                throw new Exception("The older search's answer was used: busy " + Get(() => busy.IsBusy));
+            server.Release(Search(newer));
+            if (!Phone.WaitFor(() => !busy.IsBusy))
+                throw new Exception("Still busy after the newer search");
+        }
+
         public static void WaitForAlert(string text)
         {
             if (!Phone.WaitForAlert(text))
