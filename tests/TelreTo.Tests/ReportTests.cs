@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Telerik.XamarinForms.DataGrid;
 using TelreTo.Views;
 using Xamarin.Forms;
@@ -87,6 +88,11 @@ namespace TelreTo.Tests
                     " param6=" + sunday.AddDays(-7).ToString("yyyy-MM-dd") + " param7=" + sunday.AddDays(-1).ToString("yyyy-MM-dd") + " param8=11";
                 Assert.True(Phone.WaitFor(() => server.Commands.Any(c => c.StartsWith("tenantid=1001 getreportstat param1=SS param2=L3"))));
                 Assert.Contains(week, server.Commands);
+
+                // The same week rule on a fixed Sunday and Saturday, so a week that starts on the wrong Sunday shows on any day.
+                MethodInfo weekOfYear = typeof(ReportComparison).GetMethod("WeekOfYearISO8601", BindingFlags.NonPublic | BindingFlags.Static);
+                foreach (DateTime day in new[] { new DateTime(2026, 12, 13), new DateTime(2026, 12, 19) })
+                    Assert.Equal(new DateTime(2026, 12, 13), ReportComparison.FirstDateOfWeekISO8601(2026, (int)weekOfYear.Invoke(null, new object[] { day })));
             }
         }
 
