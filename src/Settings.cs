@@ -49,9 +49,8 @@ namespace TelreTo
                 {
                     Int32.TryParse(val.ToString(), out value);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string text = e.Message;
                 }
             }
 
@@ -252,9 +251,8 @@ namespace TelreTo
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string emsg = e.Message;
                 return false;
             }
         }

@@ -715,9 +715,7 @@ namespace TelreTo
         {
             outError = "";
 
-            string paramText = "";
-
-            paramText = "<command>formulalist</command><param1>" + Settings.UrlEncode(customerId.Trim()) + "</param1>";
+            string paramText = "<command>formulalist</command><param1>" + Settings.UrlEncode(customerId.Trim()) + "</param1>";
             string outResult = Settings.GetResponseData(paramText, true);
             
             outError = GetErrorFromPacket(outResult);
@@ -739,9 +737,7 @@ namespace TelreTo
         public static bool AddClientNote(out string outError, string customerId, string note)
         {
             outError = "";
-            string paramText = "";
-
-            paramText =  "<command>addclientnote</command>" +
+            string paramText = "<command>addclientnote</command>" +
                                 "<param1>" + Settings.UrlEncode(customerId) + "</param1>" +
                                 "<param2>" + Settings.UrlEncode(Settings.CleanString(note.Trim())) + "</param2>" +
                                 "<param3>" + Settings.UrlEncode(Settings.gCompanyRecord.EmployeeId) + "</param3>"+  //userId
@@ -777,9 +773,7 @@ namespace TelreTo
         public static bool AddClientFormula(out string outError, string customerId, string description, string formula)
         {
             outError = "";
-            string paramText = "";
-
-            paramText = "<command>addformula</command>" +
+            string paramText = "<command>addformula</command>" +
                                 "<param1>" + Settings.UrlEncode(description.Trim()) + "</param1>" +
                                 "<param2>" + Settings.UrlEncode(customerId) + "</param2>" +
                                 "<param3>" + Settings.UrlEncode(Settings.gCompanyRecord.EmployeeId) + "</param3>" +//userId

@@ -100,7 +100,7 @@ namespace TelreTo.Views
 
                         if (outError.Trim() != "")
                         {
-                            var result = DisplayAlert("Alert", outError, "OK");
+                            DisplayAlert("Alert", outError, "OK");
                         }
                         else
                         {

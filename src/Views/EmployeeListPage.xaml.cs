@@ -86,7 +86,7 @@ namespace TelreTo.Views
 
                         if (employeeList.Count() > 0)
                         {
-                            ListView.ItemsSource = (System.Collections.IEnumerable)employeeList;
+                            ListView.ItemsSource = employeeList;
                         }
                         else
                         {

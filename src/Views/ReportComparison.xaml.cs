@@ -260,8 +260,7 @@ namespace TelreTo.Views
 
         static int WeekOfYearISO8601(DateTime date)
         {
-            int iDOW = (int)System.Globalization.CultureInfo.CurrentCulture.Calendar.GetDayOfWeek(date);
-            var day = iDOW;
+            int day = (int)System.Globalization.CultureInfo.CurrentCulture.Calendar.GetDayOfWeek(date);
             // Days are shifted to the Thursday of the same Sunday-to-Saturday week, e.g. Sunday
             // goes forward 4 days and Saturday back 2.
             return System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date.AddDays(4 - day), System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
@@ -270,7 +269,7 @@ namespace TelreTo.Views
         public static DateTime FirstDateOfWeekISO8601(int year, int weekOfYear)
         {
             DateTime jan1 = new DateTime(year, 1, 1);
-            int daysOffset = (int)System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(jan1, System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+            int daysOffset = System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(jan1, System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
 
             int weekNum = weekOfYear;
             // When Jan 1 lies in week 1, the requested week is counted from Jan 1 itself, so one
