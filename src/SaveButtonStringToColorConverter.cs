@@ -12,7 +12,7 @@ namespace TelreTo
     public class SaveButtonStringToColorConverter : IValueConverter
     {
         private Color defaultColor;
-        private Color disabledColorColor;
+        private Color disabledColor;
 
         public SaveButtonStringToColorConverter()
         {
@@ -20,13 +20,13 @@ namespace TelreTo
             {
                 defaultColor = Color.Accent;
                 // https://developer.android.com/guide/practices/ui_guidelines/material-design/colors.html#colors-gray
-                disabledColorColor = Color.FromHex("#C7C7CC");
+                disabledColor = Color.FromHex("#C7C7CC");
             }
             else
             {
                 defaultColor = Color.Accent;
                 // https://developer.apple.com/ios/human-interface-guidelines/visual-design/color/
-                disabledColorColor = Color.FromHex("#C7C7CC");
+                disabledColor = Color.FromHex("#C7C7CC");
             }
         }
 
@@ -36,7 +36,7 @@ namespace TelreTo
             {
                 return defaultColor;
             }
-            return disabledColorColor;
+            return disabledColor;
         }
 
         /// <summary>

@@ -621,7 +621,7 @@ namespace TelreTo
             if (outError != "")
                 return new List<TaskRecord>();
 
-            List<TaskRecord> services = (from XElement xml in
+            List<TaskRecord> tasks = (from XElement xml in
                            XDocument.Parse(outResult).Root.Elements("record")
                                            select new TaskRecord()
                                            {
@@ -633,7 +633,7 @@ namespace TelreTo
                                                AssignedTo = Settings.CheckNull(xml.Element("assignedemployeeid"))
                                            }).ToList<TaskRecord>();
 
-            return services;
+            return tasks;
         }
 
         public static List<WorkRecord> GetWorkHours(string dateString, out string outError)

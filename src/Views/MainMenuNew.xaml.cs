@@ -22,7 +22,7 @@ namespace TelreTo.Views
 			gridMain.BackgroundColor = Color.FromRgb(236, 240, 241);
 
 			// Platform Specific Padding....
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 			{
 				HeaderLabel.HorizontalOptions = LayoutOptions.Start;
 				HeaderLabel.FontSize = 18;

@@ -24,7 +24,7 @@ namespace TelreTo.Views
             gridMain.BackgroundColor = Color.FromRgb(236, 240, 241);
 
             //Android only does not support Safe Areas
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 HeaderLabel.FontSize = 18;
                 lblMenu.FontSize = 24;
