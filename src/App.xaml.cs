@@ -15,7 +15,7 @@ namespace TelreTo {
                     new RowDefinition {
                         // Fixed 56-unit header row. The second row takes all remaining height for
                         // the body.
-                        Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("56")
+                        Height = new GridLength(56)
                     },
                     new RowDefinition()
                 }
@@ -32,11 +32,11 @@ namespace TelreTo {
                     new ColumnDefinition {
                         // Auto outer columns size to their buttons, and the star column between
                         // them takes the rest.
-                        Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")
+                        Width = GridLength.Auto
                     },
                     new ColumnDefinition(),
                     new ColumnDefinition {
-                        Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")
+                        Width = GridLength.Auto
                     }
                 }
             };
@@ -94,11 +94,11 @@ namespace TelreTo {
                 ColumnSpacing = 0,
                 ColumnDefinitions = {
                     new ColumnDefinition {
-                        Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")
+                        Width = GridLength.Auto
                     },
                     new ColumnDefinition(),
                     new ColumnDefinition {
-                        Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")
+                        Width = GridLength.Auto
                     }
                 }
             };
@@ -172,7 +172,7 @@ namespace TelreTo {
                 RowSpacing = 10,
                 RowDefinitions = {
                     new RowDefinition {
-                        Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")
+                        Height = GridLength.Auto
                     },
                     new RowDefinition()
                 }
